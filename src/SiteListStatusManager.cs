@@ -18,8 +18,7 @@ namespace Rendario.Types.Services
 		ISiteListStatusProvider, ISiteBlockListStatusConsumer, IManager
 	{
 		/// <summary>
-		/// Window size for the recent-site average; EstimatedTimeLeft divides by this constant, not
-		/// by how many samples are held.
+		/// Window size for the recent-site average.
 		/// </summary>
 		private const int N = 3;
 		private readonly Dictionary<string, SiteListStatus> _statuses;
@@ -62,14 +61,13 @@ namespace Rendario.Types.Services
 			// write out a header to the file
 			try
 			{
-				// The header is written only when an old file existed; with no file, later rows
-				// are appended without a header.
 				if (File.Exists(estimaterFile))
 				{
 					File.Delete(estimaterFile);
-					// Any file error is swallowed so estimate logging can never stop construction.
-					File.AppendAllText(estimaterFile, "Total,Processed,Current,Original Remaining,New Remaining,Original End Time,New End Time\n");
 				}
+
+				// Any file error is swallowed so estimate logging can never stop construction.
+				File.AppendAllText(estimaterFile, "Total,Processed,Current,Original Remaining,New Remaining,Original End Time,New End Time\n");
 			}
 
 			catch
@@ -294,9 +292,9 @@ namespace Rendario.Types.Services
 					}
 
 					// Example: last three sites took 10, 20, 30 s, sum 60 s; 80 remaining gives
-					// 80*60/3 = 1600 s. With fewer than N samples the sum is still divided by N,
-					// so early estimates run low.
-					var newTimeRemainingTicks = (totalSites - processed) * nSites / N;
+					// 80*60/3 = 1600 s. The sum is divided by how many durations are held.
+					var newTimeRemainingTicks = (totalSites - processed) * nSites
+						/ Math.Max(this.lastNSites.Count, 1);
 					var newTimeSpanRemaining = TimeSpan.FromTicks(newTimeRemainingTicks);
 
 					// write out the estimate to a file

@@ -149,6 +149,31 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void AFreshEstimateFileGetsItsHeaderAndOneRowPerFinishedSite()
+		{
+			const string estimateFile = "c:\\Estimate.csv";
+			File.Delete(estimateFile);
+			var fresh = new SiteListStatusManager();
+			ISiteListStatusConsumer consumer = fresh;
+			var list = new SiteListStatus();
+			((ISiteListStatusProvider)fresh).AddSiteListStatus("first", list);
+			var site = list.AddSite("site");
+			list.AddSite("second");
+			list.AddSite("third");
+
+			list.UpdateSiteStatus(site, new PreprocessingState());
+			Thread.Sleep(100);
+			list.UpdateSiteStatus(site, new SucceededState());
+
+			Assert.True(consumer.EstimatedTimeLeft >= TimeSpan.FromMilliseconds(200));
+			_ = consumer.EstimatedTimeLeft;
+			var lines = File.ReadAllLines(estimateFile);
+			Assert.Equal(2, lines.Length);
+			Assert.StartsWith("Total,Processed,", lines[0]);
+			Assert.StartsWith("3,1,", lines[1]);
+		}
+
+		[Fact]
 		public void FinalizeStopsTheCurrentListAndResetDropsEveryList()
 		{
 			var list = new SiteListStatus();
