@@ -140,8 +140,8 @@ namespace Rendario.Types.Services
 
 		private void SiteStatusUpdated(object sender, SiteStatusUpdatedArgs args)
 		{
-			var siteListStatus=sender as SiteListStatus;
-			
+			var siteListStatus = sender as SiteListStatus;
+
 			// Events arrive from lists; the sender's name becomes the current pass.
 			this._currentPass = this._statusNames[siteListStatus];
 
@@ -170,7 +170,7 @@ namespace Rendario.Types.Services
 			}
 
 			this.OnSiteStatusChanged(new SiteStatusChangedArgs(
-				sender as SiteListStatus, args.Status, args.NewState));
+				siteListStatus, args.Status, args.NewState));
 		}
 
 		private void SiteBlockStatusUpdated(
