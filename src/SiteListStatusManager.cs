@@ -285,15 +285,15 @@ namespace Rendario.Types.Services
 					var originalTimeSpanRemaining = TimeSpan.FromTicks(originalTimeRemaining);
 
 					// calculate the last N sites average time
-					var nSites = 0L;
+					var lastNSitesTicks = 0L;
 					foreach (var site in this.lastNSites)
 					{
-						nSites += site.Ticks;
+						lastNSitesTicks += site.Ticks;
 					}
 
 					// Example: last three sites took 10, 20, 30 s, sum 60 s; 80 remaining gives
 					// 80*60/3 = 1600 s. The sum is divided by how many durations are held.
-					var newTimeRemainingTicks = (totalSites - processed) * nSites
+					var newTimeRemainingTicks = (totalSites - processed) * lastNSitesTicks
 						/ Math.Max(this.lastNSites.Count, 1);
 					var newTimeSpanRemaining = TimeSpan.FromTicks(newTimeRemainingTicks);
 
